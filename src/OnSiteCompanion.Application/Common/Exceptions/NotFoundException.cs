@@ -1,0 +1,9 @@
+using System;
+
+namespace FenvoRix.OnSite.Application.Common.Exceptions
+{
+    public class NotFoundException : Exception
+    {
+        public NotFoundException(Type notFoundType, object notFoundID) : base($"{notFoundType.Name} with ID \"{notFoundID}\" not found.") { }
+    }
+}

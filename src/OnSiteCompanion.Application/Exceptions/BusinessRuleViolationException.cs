@@ -1,0 +1,10 @@
+using System;
+
+namespace FenvoRix.OnSite.Application.Exceptions
+{
+    public class BusinessRuleViolationException : Exception
+    {
+        public BusinessRuleViolationException() : base("Cannot perform the operation due to Business Rule Restrictions.") { }
+    }
+
+}

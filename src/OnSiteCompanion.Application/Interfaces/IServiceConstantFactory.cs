@@ -1,0 +1,10 @@
+using System;
+
+namespace FenvoRix.OnSite.Application.Interfaces
+{
+    public interface IServiceConstantFactory
+    {
+        Guid DefectServiceId { get; }
+    }
+
+}

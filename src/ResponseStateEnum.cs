@@ -1,0 +1,9 @@
+namespace FenvoRix.OnSite.Application.Common.Enumerations
+{
+    public enum ResponseStateEnum
+    {
+        Pending,
+        Approved,
+        Rejected
+    }
+}
