@@ -2,7 +2,6 @@ using FenvoRix.OnSite.Application.Common.Exceptions;
 using FenvoRix.OnSite.Application.Common.Interfaces;
 using FenvoRix.OnSite.Domain.Extensions;
 using FenvoRix.OnSite.Domain.Messages;
-using FenvoRix.OnSite.Domain.Messages.Enumerations;
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -116,7 +115,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetMessage
                     messageContainerDescription.ToList().ForEach(x => _Output.MessageContainerDescription.Add(x));
                 }
 
-                if (message.MessageType == MessageType.Alert)
+                if (message.MessageType == MessageTypeEnum.Alert)
                 {
                     _Output.MessageType = (message.PersistentAlert ? "Persistent " : "") + _Output.MessageType;
 

@@ -6,6 +6,6 @@ namespace FenvoRix.OnSite.Application.Common.Interfaces
 {
     public interface IMessageContainerDescriber
     {
-        Task<IEnumerable<(string parentName, string parentDescription)>> GetMessageContainerDescriptionAsync(Guid forMessageID);
+        Task<IEnumerable<(string ItemName, string ItemValue)>> GetMessageContainerDescriptionAsync(Guid forMessageID);
     }
 }
