@@ -54,7 +54,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetMessagesOriginatingFro
                                                           .Where(m => m.JobMessageReferences.Any() || m.JobChildActivityMessageReferences.Any())
                                                           .Where(m => m.JobMessageReferences.Any(x => _JobDict.Keys.Contains(x.JobID)) || m.JobChildActivityMessageReferences.Any(x => _JobDict.Keys.Contains(x.JobChildActivity.JobID)))
                                                           .Include(x => x.JobMessageReferences)
-                                                          .Include(x => x.JobChildActivityMessageReferences).ThenInclude(x => x.JobChildActivity.Service);
+                                                          .Include(x => x.JobChildActivityMessageReferences).ThenInclude(x => x.JobChildActivity.Service).AsQueryable();
 
             if (request.OnlyIncludeUnAcknowledged)
                 _MessageQuery = _MessageQuery.Where(Domain.Messages.Message.GetIsClientPortalUnAcknowledgedExpression());

@@ -1,0 +1,17 @@
+namespace FenvoRix.OnSite.Domain.CentralisedNotification.MyAlertsNotificationWidget
+{
+    public enum MyAlertNotificationProperty
+    {
+        HasAttatchments,
+        HasReplies,
+        Subject,
+        MessageText,
+        FromUserName,
+        CreatedOnUTC,
+        Messagerecipients,
+        ActivityDescription,
+        ContractNumber,
+        EntityName,
+        SiteAddress
+    }
+}

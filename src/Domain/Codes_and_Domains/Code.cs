@@ -1,0 +1,11 @@
+namespace FenvoRix.OnSite.Domain.Codes_and_Domains
+{
+    public class Code
+    {
+        public Guid CodeID { get; set; }
+        public int DomainNumber { get; set; }
+        public int CodeNumber { get; set; }
+        public DateTime? Date1 { get; set; }
+        public bool? Boolean1 { get; set; }
+    }
+}

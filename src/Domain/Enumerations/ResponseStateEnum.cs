@@ -1,0 +1,10 @@
+namespace FenvoRix.OnSite.Domain.Enumerations
+{
+    public enum ResponseStateEnum
+    {
+        Pending,
+        Accepted,
+        Denied,
+        CLOSED
+    }
+}

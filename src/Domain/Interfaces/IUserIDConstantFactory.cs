@@ -1,0 +1,7 @@
+namespace FenvoRix.OnSite.Domain.Interfaces
+{
+    public interface IUserIDConstantFactory
+    {
+        Guid OscClientPortalUserId { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenvoRix.OnSite.Domain.Messages
+{
+    public enum MessageTypeEnum
+    {
+        Alert,
+        ComposedMessage,
+        ClientPortal
+    }
+}

@@ -1,0 +1,8 @@
+namespace FenvoRix.OnSite.Domain.Users.Enumerations
+{
+    public enum CentralizedNotificationLayout
+    {
+        Left,
+        Right
+    }
+}
