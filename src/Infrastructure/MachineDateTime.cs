@@ -1,0 +1,7 @@
+namespace FenvoRix.OnSite.Infrastructure
+{
+    public class MachineDateTime : IDateTime
+    {
+        public DateTime NowUtc => DateTime.UtcNow;
+    }
+}
