@@ -38,7 +38,8 @@ namespace FenvoRix.OnSite.Application.Common.Models
         }
         public void ResequenceWidgets(User forUser, ColumnIndex forColumn)
         {
-            forUser.NotificationWidgetInfos.Where(x => x.User == forUser && x.ColumnIndex == forColumn).OrderBy(x => x.RowIndex).Select((widget, actualIndex) => new { widget, actualIndex }).ToList().ForEach(x => x.widget.RowIndex = x.actualIndex);
+            m_OnSiteDbContext.NotificationWidgetInfos.Where(x => x.User.UserID == forUser.UserID && x.ColumnIndex == forColumn).Load();
+            m_OnSiteDbContext.NotificationWidgetInfos.Local.Where(x => x.User == forUser && x.ColumnIndex == forColumn).OrderBy(x => x.RowIndex).Select((widget, actualIndex) => new { widget, actualIndex }).ToList().ForEach(x => x.widget.RowIndex = x.actualIndex);
         }
     }
 }

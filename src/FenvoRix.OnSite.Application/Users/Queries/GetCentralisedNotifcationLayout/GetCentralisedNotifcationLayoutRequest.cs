@@ -59,7 +59,11 @@ namespace FenvoRix.OnSite.Application.Users.Queries.GetCentralisedNotifcationLay
                     .ToListAsync();
 
                 var alertColumns = await m_OnSiteDbContext.AlertNotificationColumns
-                    .Where(x => widgetInfos.Contains(x.Widget))
+                    .Where(x => widgetInfos.Select(w => w.WidgetID).Contains(x.WidgetID))
+                    .ToListAsync();
+
+                var myAlertColumns = await m_OnSiteDbContext.MyAlertsNotificationWidgetColumn
+                    .Where(x => widgetInfos.Select(w => w.WidgetID).Contains(x.WidgetID))
                     .ToListAsync();
 
                 var retVal = new CentralizedNotificationLayoutDto

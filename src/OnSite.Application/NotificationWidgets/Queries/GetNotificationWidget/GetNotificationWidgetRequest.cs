@@ -52,6 +52,19 @@ namespace FenvoRix.OnSite.Application.NotificationWidgets.Queries.GetNotificatio
                         RefreshInterval = _AlertWidget.RefreshInterval
                                   };
                 }
+
+                if (_WidgetDto.widget is MyAlertsNotificationWidgetInfo _MyAlertsWidget)
+                {
+                    var _Columns = await m_OnSiteDbContext.MyAlertsNotificationWidgetColumn
+                        .Where(x => x.Widget.WidgetID == request.WidgetID).Select(x=>x.Column)
+                        .ToListAsync(cancellationToken);
+
+                    _Result = new MyAlertWidgetDto(_Columns)
+                              {
+                        WidgetType = NotificationWidgetType.MyAlerts,
+                        RefreshInterval = _MyAlertsWidget.RefreshInterval
+                                  };
+                }
              
                 if (_WidgetDto.widget is GuidWidgetInfo _GuidWidget)
                 {
