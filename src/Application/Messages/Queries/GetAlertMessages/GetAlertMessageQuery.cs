@@ -72,6 +72,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetAlertMessages
                     .ThenInclude(x => x.Job.Client)
                     .Include(x => x.JobMessageReferences)
                     .ThenInclude(x => x.Job.SiteAddress)
+                    .Include(x => x.ChildMessages)
                     .ToListAsync())
                     .Select(x =>
                         new AlertMessageDTO()
@@ -99,6 +100,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetAlertMessages
                             .ThenInclude(x => x.JobChildActivity)
                             .Include(x => x.JobChildActivityMessageReferences)
                             .ThenInclude(x => x.JobChildActivity.Service)
+                            .Include(x => x.ChildMessages)
                             .ToListAsync();
 
                 var _JobIDs = _JobActivityMessages.SelectMany(x => x.JobChildActivityMessageReferences.Select(y => y.JobChildActivity.JobID)).Distinct().ToList();
