@@ -13,9 +13,11 @@ using Microsoft.EntityFrameworkCore;
 
 namespace FenvoRix.OnSite.Application.Tests
 {
-    public class ClientPortalDefectRequestTests
+    public class ClientPortalDefectRequestTests : IDisposable
     {
         private readonly TestHost m_Host = new TestHost("Pat Lee");
+
+        public void Dispose() => m_Host.Dispose();
 
         private JobClientPortalDefectRequest AddRequest(Guid jobID, ResponseStateEnum state = ResponseStateEnum.Pending) =>
             m_Host.Seed(new JobClientPortalDefectRequest { DefectRequestID = Guid.NewGuid(), JobID = jobID, ResponseState = state });

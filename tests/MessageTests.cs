@@ -21,9 +21,11 @@ using FluentValidation;
 
 namespace FenvoRix.OnSite.Application.Tests
 {
-    public class MessageTests
+    public class MessageTests : IDisposable
     {
         private readonly TestHost m_Host = new TestHost("Pat Lee");
+
+        public void Dispose() => m_Host.Dispose();
         private readonly Guid m_Me;
         private readonly Guid m_Sender;
         private readonly Job m_Job;

@@ -16,9 +16,11 @@ using Microsoft.EntityFrameworkCore;
 
 namespace FenvoRix.OnSite.Application.Tests
 {
-    public class NotificationWidgetTests
+    public class NotificationWidgetTests : IDisposable
     {
         private readonly TestHost m_Host = new TestHost();
+
+        public void Dispose() => m_Host.Dispose();
 
         private Guid[] AddGuidWidgets(Guid userID, params ColumnIndex[] columns) =>
             columns.Select((column, i) => m_Host.Seed<NotificationWidgetInfo>(new GuidWidgetInfo

@@ -24,7 +24,7 @@ namespace FenvoRix.OnSite.Application.Documents.Commands.SetOnlineDocumentMetaDa
             var _DocumentsToUpdate = m_OnSiteCompanionOnlineDBContext
                 .Documents
                 .Where(x => _DocumentDict
-                .ContainsKey(x.DocumentPath))
+                .Keys.Contains(x.DocumentPath))
                 .ToList();
 
             foreach (Document document in _DocumentsToUpdate)
