@@ -203,8 +203,9 @@ namespace FenvoRix.OnSite.Application.Tests
             var _First = m_Host.Db().MessageRecipients.Single().OpenedDate;
             await m_Host.Send(new ReadMessageCommand { MessageID = _ForEveryone.MessageID, UserID = m_Me });
 
+            var _Recipient = m_Host.Db().MessageRecipients.Single();
             Assert.NotNull(_First);
-            Assert.Equal((m_Me, _First), m_Host.Db().MessageRecipients.Select(x => new Tuple<Guid, DateTime?>(x.UserID, x.OpenedDate)).Single().ToValueTuple());
+            Assert.Equal((m_Me, _First), (_Recipient.UserID, _Recipient.OpenedDate));
             await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new ReadMessageCommand { MessageID = Guid.NewGuid(), UserID = m_Me }));
         }
 
