@@ -50,8 +50,9 @@ namespace FenvoRix.OnSite.Application.Tests
             WriteFile(m_Host.DocumentDirectory, @"Jobs\J1\old\plan_v1.pdf");
             var _Result = await m_Host.Send(new UpdateAllDocumentMetaDataCommand());
 
-            Assert.Equal(UpdateAllDocumentMetaDataHandler.DOCUMENT_STATUS_NO_DOCUMENTS_LOADED, _NothingFound.ProcessedDocumentCount);
-            Assert.Equal((3, 2), (_Result.ProcessedDocumentCount, _Result.ChangedDocumentCount));
+            Assert.Equal((0, UpdateAllDocumentMetaDataHandler.DOCUMENT_STATUS_NO_DOCUMENTS_LOADED), (_NothingFound.ProcessedDocumentCount, _NothingFound.ChangedDocumentCount));
+            Assert.Equal(2, _Result.ProcessedDocumentCount);
+            Assert.Equal(3, _Result.ChangedDocumentCount);
             Assert.Equal(new[] { Path.Combine(m_Host.DocumentDirectory, "Jobs", "J2") }, _Result.UnaffectedDirectories);
             var _Db = m_Host.Db();
             Assert.Equal(s_OnDiskToTheMillisecond, _Db.Documents.Single(x => x.DocumentID == _Found.DocumentID).FileLastWriteTimeUtcCache);

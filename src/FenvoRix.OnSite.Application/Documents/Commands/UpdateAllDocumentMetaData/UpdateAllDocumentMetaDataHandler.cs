@@ -100,7 +100,7 @@ namespace FenvoRix.OnSite.Application.Documents.Commands.UpdateAllDocumentMetaDa
                 _DocumentStatusCode = await m_OnSiteCompanionDBContext.SaveChangesAsync(cancellationToken);
             }
 
-            return (_DocumentStatusCode, _ProcessedDocumentCount, _UnaffectedDirectories);
+            return (_ProcessedDocumentCount, _DocumentStatusCode, _UnaffectedDirectories);
         }
     }
 }
