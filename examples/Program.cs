@@ -28,7 +28,11 @@ using var _Provider = new ServiceCollection()
     .BuildServiceProvider();
 
 // Each request in a scope of its own, as a caller's request would be.
-Task<T> Send<T>(IRequest<T> request) => _Provider.CreateScope().ServiceProvider.GetRequiredService<IMediator>().Send(request);
+async Task<T> Send<T>(IRequest<T> request)
+{
+    using var _Scope = _Provider.CreateScope();
+    return await _Scope.ServiceProvider.GetRequiredService<IMediator>().Send(request);
+}
 
 using (var _Scope = _Provider.CreateScope())
 {

@@ -207,6 +207,7 @@ namespace FenvoRix.OnSite.Application.Tests
             Assert.NotNull(_First);
             Assert.Equal((m_Me, _First), (_Recipient.UserID, _Recipient.OpenedDate));
             await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new ReadMessageCommand { MessageID = Guid.NewGuid(), UserID = m_Me }));
+            await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new ReadMessageCommand { MessageID = Alert(m => { }, m_Sender).MessageID, UserID = m_Me }));
         }
 
         [Fact]
@@ -222,6 +223,7 @@ namespace FenvoRix.OnSite.Application.Tests
             Assert.Equal(_First, m_Host.Db().MessageRecipients.Single(x => x.UserID == m_Me).AcknowlegedDate);
             Assert.Null(m_Host.Db().MessageRecipients.Single(x => x.UserID == m_Sender).AcknowlegedDate);
             await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new AcknowlegeMessageCommand { MessageID = Guid.NewGuid(), UserID = m_Me }));
+            await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new AcknowlegeMessageCommand { MessageID = Alert(m => { }, m_Sender).MessageID, UserID = m_Me }));
         }
 
         [Fact]
@@ -272,6 +274,7 @@ namespace FenvoRix.OnSite.Application.Tests
             Assert.NotNull(_Stored.ClientPortalAcknowledgedOnUTC);
             Assert.Equal(m_Me, _Stored.ClientPortalAcknowledgedByID);
             await Assert.ThrowsAsync<BusinessRuleViolationException>(() => m_Host.Send(new AcknowledgeClientPortalMessageCommand { MessageID = _Message.MessageID, UserID = m_Sender }));
+            await Assert.ThrowsAsync<NotFoundException>(() => m_Host.Send(new AcknowledgeClientPortalMessageCommand { MessageID = Guid.NewGuid(), UserID = m_Me }));
         }
 
         [Fact]

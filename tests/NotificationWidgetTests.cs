@@ -139,6 +139,8 @@ namespace FenvoRix.OnSite.Application.Tests
             await m_Host.Send(new ChangeWidgetRowCommand { WidgetID = _Widgets[2], NewRow = 0 });
 
             Assert.Equal(new[] { (ColumnIndex.A, 1), (ColumnIndex.A, 2), (ColumnIndex.A, 0), (ColumnIndex.B, 0) }, _Widgets.Select(Place));
+            await m_Host.Send(new ChangeWidgetRowCommand { WidgetID = _Widgets[2], NewRow = 2 });
+            Assert.Equal(new[] { (ColumnIndex.A, 0), (ColumnIndex.A, 1), (ColumnIndex.A, 2) }, _Widgets.Take(3).Select(Place));
         }
 
         private Guid AddMyAlertsWidget(Guid userID)

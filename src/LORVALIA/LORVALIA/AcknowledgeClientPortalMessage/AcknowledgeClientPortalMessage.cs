@@ -1,3 +1,4 @@
+using FenvoRix.OnSite.Application.Common.Exceptions;
 using FenvoRix.OnSite.Domain.Messages;
 using Microsoft.EntityFrameworkCore;
 
@@ -42,6 +43,10 @@ public class AcknowledgeClientPortalMessageHandler : IRequestHandler<Acknowledge
     public async Task<Unit> Handle(AcknowledgeClientPortalMessageCommand request, CancellationToken cancellationToken)
     {
         Message entity = m_OnSiteCompanionDBContext.Messages.Where(x => x.MessageID == request.MessageID).FirstOrDefault();
+        if (entity == null)
+        {
+            throw new NotFoundException(typeof(Message), request.MessageID);
+        }
         entity.ClientPortalAcknowledgedOnUTC = m_DateTime.NowUtc;
         entity.ClientPortalAcknowledgedByID = request.UserID;
 

@@ -20,6 +20,7 @@ namespace FenvoRix.OnSite.Application.Messages.Models
             {
                 var childActivity = message.JobChildActivityMessageReferences.First().JobChildActivity;
                 job = childActivity.Job;
+                JobChildActivityID = childActivity.ActivityID;
                 container = job.DefectActivities.Any(x => x.ActivityID == childActivity.ActivityID)
                     ? job.DefectActivities.First(x => x.ActivityID == childActivity.ActivityID).DefectDescription
                     : childActivity.Service.ClientFriendlyName;

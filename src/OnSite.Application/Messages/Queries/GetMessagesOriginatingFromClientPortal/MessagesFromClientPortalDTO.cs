@@ -19,6 +19,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetMessagesOriginatingFro
             {
                 var _Activity = message.JobChildActivityMessageReferences.First().JobChildActivity;
                 _Job = _Activity.Job;
+                JobChildActivityID = _Activity.ActivityID;
                 _Container = _Job.DefectActivities.Any(x => x.ActivityID == _Activity.ActivityID) ? _Job.DefectActivities.First(x => x.ActivityID == _Activity.ActivityID).DefectDescription 
                                                                                    : _Activity.Service.ClientFriendlyName;
                                                                

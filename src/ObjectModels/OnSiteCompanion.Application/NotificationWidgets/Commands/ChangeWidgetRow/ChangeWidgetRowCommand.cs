@@ -33,6 +33,7 @@ namespace FenvoRix.OnSite.Application.NotificationWidgets.Commands.ChangeWidgetR
                 if (_WidgetInfo != null)
                 {
                     List<NotificationWidgetInfo> _WidgetList = await m_OnSiteDbContext.NotificationWidgetInfos.Where(x=>x.User == _WidgetInfo.User && x.ColumnIndex == _WidgetInfo.ColumnIndex).ToListAsync(cancellationToken);
+                    _WidgetList.Where(x=> x.RowIndex > _WidgetInfo.RowIndex).ToList().ForEach(x=> x.RowIndex--);
                     _WidgetList.Where(x=> x.RowIndex >= request.NewRow).ToList().ForEach(x=> x.RowIndex++);
                     _WidgetInfo.RowIndex = request.NewRow;
                     _WidgetList.OrderBy(x => x.RowIndex)

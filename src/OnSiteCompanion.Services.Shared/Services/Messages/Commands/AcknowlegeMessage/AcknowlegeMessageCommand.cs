@@ -47,6 +47,11 @@ namespace FenvoRix.OnSite.Application.Messages.Commands.AcknowlegeMessage
                     m_OnSiteCompanionDBContext.MessageRecipients.Add(entity);
                 }
 
+                if (entity == null)
+                {
+                    throw new NotFoundException(typeof(MessageRecipient), request.UserID);
+                }
+
                 if (!entity.AcknowlegedDate.HasValue)
                 {
                     entity.AcknowlegedDate = m_DateTime.NowUtc;

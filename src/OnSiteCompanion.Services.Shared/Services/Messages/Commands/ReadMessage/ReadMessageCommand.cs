@@ -47,6 +47,11 @@ namespace FenvoRix.OnSite.Application.Messages.Commands.ReadMessage
                     m_OnSiteCompanionDBContext.MessageRecipients.Add(entity);
                 }
 
+                if (entity == null)
+                {
+                    throw new NotFoundException(typeof(MessageRecipient), request.UserID);
+                }
+
                 if (!entity.OpenedDate.HasValue)
                 {
                     entity.OpenedDate = m_DateTime.NowUtc;
