@@ -10,7 +10,7 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace OnSiteCompanion.Application
+namespace FenvoRix.OnSite.Application.Interfaces
 {
     public interface IOnSiteCompanionDBContext
     {
