@@ -18,11 +18,11 @@ namespace FenvoRix.OnSite.Application.NotificationWidgets.Commands.CreateAlertNo
         public Guid WidgetID { get; set; }
         public List<Guid> UserIDs { get; } = new List<Guid>();
 
-        public class UpdateAlertNotificationWidgetUsersCommandHandler : IRequestHandler<SetAlertNotificationWidgetUsersCommand>
+        public class SetAlertNotificationWidgetUsersCommandHandler : IRequestHandler<SetAlertNotificationWidgetUsersCommand>
         {
             private readonly IOnSiteCompanionDBContext m_OnSiteCompanionDBContext;
 
-            public UpdateAlertNotificationWidgetUsersCommandHandler(IOnSiteCompanionDBContext onSiteCompanionDBContext)
+            public SetAlertNotificationWidgetUsersCommandHandler(IOnSiteCompanionDBContext onSiteCompanionDBContext)
             {
                 m_OnSiteCompanionDBContext = onSiteCompanionDBContext;
             }
