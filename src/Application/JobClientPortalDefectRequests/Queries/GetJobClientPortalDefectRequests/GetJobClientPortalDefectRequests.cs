@@ -15,7 +15,7 @@ public class GetJobClientPortalDefectRequestsHandler : IRequestHandler<GetJobCli
 
     public async Task<IEnumerable<GetJobClientPortalDefectRequestsDTO>> Handle(GetJobClientPortalDefectRequestsQuery request, CancellationToken cancellationToken)
     {
-        IQueryable<Domain.Jobs.JobClientPortalDefectRequest> l_JobClientPortalDefectRequestQuery = m_OnSiteCompanionDBContext.JobClientPortalDefectRequests.AsNoTracking().Include(x => x.Job).ThenInclude(x => x.Client).Include(x => x.Job).ThenInclude(x => x.SiteAddress).AsQueryable();
+        IQueryable<Domain.Jobs.JobClientPortalDefectRequest> l_JobClientPortalDefectRequestQuery = m_OnSiteCompanionDBContext.JobClientPortalDefectRequests.AsNoTracking().Include(x => x.Job).ThenInclude(x => x.Client).Include(x => x.Job).ThenInclude(x => x.SiteAddress);
 
         if (request.ForJob.HasValue)
         {

@@ -50,7 +50,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetMessagesOriginatingFro
             var _JobDict = _Jobs.ToDictionary(x => x.JobID);
 
             var _MessageQuery = m_OnSiteCompanionDBContext.Messages
-                                                          .AsQueryable().Where(x => x.MessageType == Domain.Messages.MessageTypeEnum.ClientPortal && x.FromUserId == m_UserIDConstantFactory.OscClientPortalUserId)
+                                                          .Where(x => x.MessageType == Domain.Messages.MessageTypeEnum.ClientPortal && x.FromUserId == m_UserIDConstantFactory.OscClientPortalUserId)
                                                           .Where(m => m.JobMessageReferences.Any() || m.JobChildActivityMessageReferences.Any())
                                                           .Where(m => m.JobMessageReferences.Any(x => _JobDict.Keys.Contains(x.JobID)) || m.JobChildActivityMessageReferences.Any(x => _JobDict.Keys.Contains(x.JobChildActivity.JobID)))
                                                           .Include(x => x.JobMessageReferences)

@@ -14,7 +14,7 @@ namespace FenvoRix.OnSite.Application.Messages.Queries.GetMessagesOriginatingFro
             if (message.JobMessageReferences.Any())
             {
                 _Job = message.JobMessageReferences.First().Job;
-                _Container = _Container ?? "Job";
+                _Container = "Job";
             } else
             {
                 var _Activity = message.JobChildActivityMessageReferences.First().JobChildActivity;

@@ -66,7 +66,7 @@ namespace FenvoRix.OnSite.Application.NotificationWidgets.Queries.GetNotificatio
                                   };
                 }
              
-                if (_WidgetDto.widget is GuidWidgetInfo _GuidWidget)
+                if (_WidgetDto.widget is GuidWidgetInfo)
                 {
                     _Result = new NotificationWidgetDto
                               {

@@ -83,10 +83,10 @@ namespace FenvoRix.OnSite.Application.Users.Queries.GetCentralisedNotifcationLay
                             };
                             layoutAlertWidgetInfo.FilterUserIDs.AddRange(
                                 alertNotificationWidgetInfo.FilterUsers.Select(
-                                    (AlertNotificationWidgetInfoFilterUser x) => x.UserID));
+                                    x => x.UserID));
                             layoutAlertWidgetInfo.AlertNotificationProperties.AddRange(
                                 alertNotificationWidgetInfo.AlertNotificationColumns
-                                    .Select((AlertNotificationColumn x) => x.Column));
+                                    .Select(x => x.Column));
 
                             layoutWidgetInfo = layoutAlertWidgetInfo;
                             break;
@@ -98,7 +98,7 @@ namespace FenvoRix.OnSite.Application.Users.Queries.GetCentralisedNotifcationLay
                             };
                             layoutMyalertWidget.AlertNotificationProperties.AddRange(
                                 myAlertsNotificationWidgetInfo.Columns
-                                    .Select((MyAlertsNotificationWidgetColumn x) => x.Column));
+                                    .Select(x => x.Column));
 
                             layoutWidgetInfo = layoutMyalertWidget;
                             break;
